@@ -277,6 +277,8 @@ namespace Assets._Scripts
 				_isBusy = false;
 				_isLeftButtonDisabled = false;
 				_isRightButtonDisabled = false;
+				_leftButton.gameObject.SetActive(true);
+				_rightButton.gameObject.SetActive(true);
 
 				if (_isTutorialMode)
 				{
@@ -789,6 +791,8 @@ namespace Assets._Scripts
 
 					_isLeftButtonDisabled = false;
 					_isRightButtonDisabled = false;
+					_leftButton.gameObject.SetActive(true);
+					_rightButton.gameObject.SetActive(true);
 
 					if (_isTutorialMode)
 					{
@@ -801,6 +805,14 @@ namespace Assets._Scripts
 		{
 			_isLeftButtonDisabled = true;
 			_isRightButtonDisabled = true;
+
+			// The tutorial popup comes first, once per level load; closing it continues the tutorial.
+			if (_isTutorialPopupCanBeShown)
+			{
+				ShowTutorialPopup();
+				return;
+			}
+
 			SwitchPlayer();
 		}
 
@@ -922,6 +934,8 @@ namespace Assets._Scripts
 			_playerController.ContinuePlaying();
 			_isLeftButtonDisabled = false;
 			_isRightButtonDisabled = false;
+			_leftButton.gameObject.SetActive(true);
+			_rightButton.gameObject.SetActive(true);
 
 			// Immortal mode is reused as post-revive invulnerability, so obstacle hits are ignored
 			// until StopPlayerBlinking runs.

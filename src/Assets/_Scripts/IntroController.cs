@@ -119,6 +119,7 @@ namespace Assets._Scripts
             _quitButton.gameObject.SetActive(true);
 
             _userData.Init();
+            UpdateCoins();
             _isInitialized = true;
         }
 
@@ -187,8 +188,9 @@ namespace Assets._Scripts
             CurrentPack.GetComponent<PackController>().enabled = true;
 
             CurrentPack.GetComponent<PackController>().SetUiButtons(UIButtons);
-            // The handler is added on every call, and RemoveListeners takes away only one
-            // subscription.
+            // LoadPack runs again for each pack button, so the handler is taken off before it is
+            // added: one subscription, which RemoveListeners takes away.
+            CurrentPack.GetComponent<PackController>().LevelSelectedAction -= LevelSelectedListener;
             CurrentPack.GetComponent<PackController>().LevelSelectedAction += LevelSelectedListener;
 
             var rt = _canvasObject.GetComponent<RectTransform>();
@@ -199,6 +201,11 @@ namespace Assets._Scripts
 
         private void Update()
         {
+            if (_isInitialized)
+            {
+                CheckDesktopVersion();
+            }
+
             // Acts only when the selection changes. Any selection that is not a level button,
             // including none, scrolls back to page 0.
             if (_selectedGameObject != _eventSystem.currentSelectedGameObject && _isInitialized)
@@ -346,6 +353,7 @@ namespace Assets._Scripts
 
         public void Rate()
         {
+            Application.OpenURL(ParallyzedGooglePlayLink);
         }
 
 

@@ -62,10 +62,12 @@ namespace Assets._Scripts
 
         public void StartRecording()
         {
+            _mRecorder.Record();
         }
 
         public void StopRecording()
         {
+            _mRecorder.Pause();
         }
 
         public void SaveGIF()

@@ -42,6 +42,9 @@ namespace Assets._Scripts
 
         private void ShareTwitterGif(string path, string message)
         {
+            IOSSocialManager.OnTwitterPostStart += OnTwitterPostStart;
+            IOSSocialManager.OnTwitterPostResult += OnTwitterPostResult;
+            IOSSocialManager.Instance.TwitterPostGif(message, path);
         }
 
         private void OnTwitterPostResult(ISN_Result result)

@@ -1,11 +1,9 @@
 using System;
 using Assets._Scripts.Control;
 using Assets._Scripts.Data;
-using Assets._Scripts.UI;
 using Assets._Scripts.Util;
 using DG.Tweening;
 using I2.Loc;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Time = UnityEngine.Time;

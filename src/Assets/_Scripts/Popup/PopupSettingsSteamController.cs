@@ -4,7 +4,6 @@ using Assets._Scripts.Control;
 using Assets._Scripts.Data;
 using Assets._Scripts.Util;
 using I2.Loc;
-using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using Assets._Scripts.Util;
 using I2.Loc;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

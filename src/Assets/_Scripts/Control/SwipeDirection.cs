@@ -1,0 +1,11 @@
+namespace Assets._Scripts.Control
+{
+    public enum SwipeDirection
+    {
+        Tap,
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets._Scripts.GameServices
+{
+    using UnityEngine;
+
+    public class TellevikController : MonoBehaviour
+    {
+    }
+}

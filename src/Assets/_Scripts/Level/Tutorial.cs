@@ -1,0 +1,8 @@
+namespace Assets._Scripts.Level
+{
+    public enum Tutorial
+    {
+        Switch,
+        Jump
+    }
+}

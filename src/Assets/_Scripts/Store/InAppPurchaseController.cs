@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets._Scripts.Store
+{
+    public class InAppPurchaseController : MonoBehaviour
+    {
+    }
+}

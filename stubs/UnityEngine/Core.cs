@@ -1,0 +1,234 @@
+// Stand-in for Unity's static services (Time, Input, Screen, Application, PlayerPrefs, Debug, Mathf, Random):
+// the engine is not on this machine; the host feeds time and input through UnityHost.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine;
+
+public static class Time
+{
+    private static float _timeScale = 1f;
+
+    public static float deltaTime { get; internal set; }
+    public static float unscaledDeltaTime { get; internal set; }
+    public static float time { get; internal set; }
+    public static float unscaledTime { get; internal set; }
+    public static float realtimeSinceStartup { get; internal set; }
+    public static int frameCount { get; internal set; }
+
+    public static float timeScale
+    {
+        get => _timeScale;
+        set => _timeScale = Math.Max(0f, value);
+    }
+
+    internal static void Advance(float dt)
+    {
+        frameCount++;
+        unscaledDeltaTime = dt;
+        deltaTime = dt * _timeScale;
+        time += deltaTime;
+        unscaledTime += dt;
+        realtimeSinceStartup += dt;
+    }
+
+    internal static void Reset()
+    {
+        deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
+        frameCount = 0;
+        _timeScale = 1f;
+    }
+}
+
+public static class Input
+{
+    internal static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3], _mouseUp = new bool[3];
+    internal static readonly HashSet<string> _buttonsHeld = new HashSet<string>(), _buttonsDown = new HashSet<string>(), _buttonsTapped = new HashSet<string>();
+    internal static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+    internal static float _wheel;
+
+    public static Vector3 mousePosition { get; internal set; }
+
+    public static bool GetMouseButtonDown(int button) => _mouseDown[button];
+    public static bool GetMouseButton(int button) => _mouseHeld[button];
+    public static bool GetMouseButtonUp(int button) => _mouseUp[button];
+    public static bool GetButtonDown(string buttonName) => _buttonsDown.Contains(buttonName);
+    public static bool GetButton(string buttonName) => _buttonsHeld.Contains(buttonName);
+    public static bool GetKeyDown(KeyCode key) => key >= KeyCode.Mouse0 ? _mouseDown[key - KeyCode.Mouse0] : _keysDown.Contains(key);
+    public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 ? _mouseHeld[key - KeyCode.Mouse0] : _keysDown.Contains(key);
+    public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? _wheel : 0f;
+
+    internal static void EndFrame()
+    {
+        Array.Clear(_mouseDown);
+        Array.Clear(_mouseUp);
+        _buttonsDown.Clear();
+        _buttonsHeld.ExceptWith(_buttonsTapped);
+        _buttonsTapped.Clear();
+        _keysDown.Clear();
+        _wheel = 0f;
+    }
+
+    internal static void Reset()
+    {
+        EndFrame();
+        Array.Clear(_mouseHeld);
+        _buttonsHeld.Clear();
+        mousePosition = Vector3.zero;
+    }
+}
+
+public static class Screen
+{
+    public static int width { get; private set; } = 1920;
+    public static int height { get; private set; } = 1080;
+    public static bool fullScreen { get; set; } = true;
+    public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+
+    public static Resolution[] resolutions
+    {
+        get
+        {
+            List<Resolution> list = new List<Resolution> { currentResolution };
+            foreach (int w in new[] { 1280, 1600, 1920 })
+                if (w != width || w * 9 / 16 != height)
+                    list.Add(new Resolution { width = w, height = w * 9 / 16, refreshRate = 60 });
+            list.Sort((a, b) => a.width != b.width ? a.width - b.width : a.height - b.height);
+            return list.ToArray();
+        }
+    }
+
+    public static void SetResolution(int width, int height, bool fullscreen)
+    {
+        Screen.width = width;
+        Screen.height = height;
+        fullScreen = fullscreen;
+    }
+}
+
+public static class Application
+{
+    public static RuntimePlatform platform { get; set; } = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
+        : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+
+    public static string persistentDataPath { get; set; } =
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "runner-game");
+
+    public static bool isEditor => false;
+
+    public static void Quit()
+    {
+        Debug.Log("Application.Quit");
+        UnityHost.QuitRequested = true;
+    }
+
+    public static void OpenURL(string url)
+    {
+        Debug.Log("Application.OpenURL " + url);
+        UnityHost.OpenedUrls.Add(url);
+    }
+}
+
+public static class PlayerPrefs
+{
+    private sealed class Store
+    {
+        public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
+        public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
+        public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
+    }
+
+    private static Store _store;
+
+    private static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+    private static Store Data => _store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
+
+    public static int GetInt(string key, int defaultValue = 0) => Data.Ints.TryGetValue(key, out int v) ? v : defaultValue;
+    public static float GetFloat(string key, float defaultValue = 0f) => Data.Floats.TryGetValue(key, out float v) ? v : defaultValue;
+    public static string GetString(string key, string defaultValue = "") => Data.Strings.TryGetValue(key, out string v) ? v : defaultValue;
+
+    public static void SetInt(string key, int value)
+    {
+        DeleteKey(key);
+        Data.Ints[key] = value;
+    }
+
+    public static void SetFloat(string key, float value)
+    {
+        DeleteKey(key);
+        Data.Floats[key] = value;
+    }
+
+    public static void SetString(string key, string value)
+    {
+        DeleteKey(key);
+        Data.Strings[key] = value;
+    }
+
+    public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
+
+    public static void DeleteKey(string key)
+    {
+        Data.Ints.Remove(key);
+        Data.Floats.Remove(key);
+        Data.Strings.Remove(key);
+    }
+
+    public static void DeleteAll() => _store = new Store();
+
+    public static void Save()
+    {
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
+    }
+
+    internal static void Reset() => _store = null;
+}
+
+public static class Debug
+{
+    public static void Log(object message) => Console.Out.WriteLine(message);
+    public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
+    public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
+}
+
+public static class Mathf
+{
+    public const float PI = (float)Math.PI;
+    public static readonly float Epsilon = float.Epsilon;
+
+    public static float Abs(float f) => Math.Abs(f);
+    public static int Abs(int value) => Math.Abs(value);
+    public static float Sin(float f) => (float)Math.Sin(f);
+    public static float Cos(float f) => (float)Math.Cos(f);
+    public static float Atan(float f) => (float)Math.Atan(f);
+    public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+    public static float Sqrt(float f) => (float)Math.Sqrt(f);
+    public static float Min(float a, float b) => Math.Min(a, b);
+    public static int Min(int a, int b) => Math.Min(a, b);
+    public static float Max(float a, float b) => Math.Max(a, b);
+    public static int Max(int a, int b) => Math.Max(a, b);
+    public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+    public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+    public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+    public static int RoundToInt(float f) => (int)Math.Round(f);
+    public static int FloorToInt(float f) => (int)Math.Floor(f);
+    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+    public static float Sign(float f) => f >= 0f ? 1f : -1f;
+    public static float MoveTowards(float current, float target, float maxDelta) =>
+        Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
+    public static bool Approximately(float a, float b) =>
+        Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+}
+
+public static class Random
+{
+    private static readonly System.Random _random = new System.Random();
+
+    public static float value => (float)_random.NextDouble();
+    public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : _random.Next(minInclusive, maxExclusive);
+    public static float Range(float minInclusive, float maxInclusive) => minInclusive + value * (maxInclusive - minInclusive);
+}

@@ -1,0 +1,266 @@
+// Stand-in for Unity's value types, enums, attributes and yield instructions: the engine is not on this machine.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace UnityEngine;
+
+public struct Vector2
+{
+    public float x;
+    public float y;
+
+    public Vector2(float x, float y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+
+    public static Vector2 zero => new Vector2(0f, 0f);
+    public static Vector2 one => new Vector2(1f, 1f);
+    public static Vector2 up => new Vector2(0f, 1f);
+    public static Vector2 down => new Vector2(0f, -1f);
+    public static Vector2 left => new Vector2(-1f, 0f);
+    public static Vector2 right => new Vector2(1f, 0f);
+
+    public float magnitude => (float)Math.Sqrt(x * x + y * y);
+    public Vector2 normalized => magnitude > 1E-05f ? this / magnitude : zero;
+
+    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
+    public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+
+    public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+    {
+        Vector2 d = target - current;
+        float m = d.magnitude;
+        return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
+    }
+
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+    public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1E-05f;
+    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
+    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+
+    public override bool Equals(object other) => other is Vector2 v && x == v.x && y == v.y;
+    public override int GetHashCode() => HashCode.Combine(x, y);
+    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+}
+
+public struct Vector3
+{
+    public float x;
+    public float y;
+    public float z;
+
+    public Vector3(float x, float y, float z = 0f)
+    {
+        this.x = x;
+        this.y = y;
+        this.z = z;
+    }
+
+    public static Vector3 zero => new Vector3(0f, 0f, 0f);
+    public static Vector3 one => new Vector3(1f, 1f, 1f);
+    public static Vector3 up => new Vector3(0f, 1f, 0f);
+    public static Vector3 down => new Vector3(0f, -1f, 0f);
+    public static Vector3 left => new Vector3(-1f, 0f, 0f);
+    public static Vector3 right => new Vector3(1f, 0f, 0f);
+
+    public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+    public Vector3 normalized => magnitude > 1E-05f ? this / magnitude : zero;
+
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
+    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+
+    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+    {
+        Vector3 d = target - current;
+        float m = d.magnitude;
+        return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
+    }
+
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+    public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1E-05f;
+    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+
+    public override bool Equals(object other) => other is Vector3 v && x == v.x && y == v.y && z == v.z;
+    public override int GetHashCode() => HashCode.Combine(x, y, z);
+    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
+}
+
+public struct Color
+{
+    public float r;
+    public float g;
+    public float b;
+    public float a;
+
+    public Color(float r, float g, float b, float a = 1f)
+    {
+        this.r = r;
+        this.g = g;
+        this.b = b;
+        this.a = a;
+    }
+
+    public static Color white => new Color(1f, 1f, 1f);
+    public static Color gray => new Color(0.5f, 0.5f, 0.5f);
+    public static Color grey => gray;
+    public static Color black => new Color(0f, 0f, 0f);
+    public static Color clear => new Color(0f, 0f, 0f, 0f);
+    public static Color red => new Color(1f, 0f, 0f);
+    public static Color green => new Color(0f, 1f, 0f);
+    public static Color blue => new Color(0f, 0f, 1f);
+    public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
+
+    public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
+    public static bool operator !=(Color x, Color y) => !(x == y);
+
+    public override bool Equals(object other) => other is Color c && this == c;
+    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+}
+
+public struct Rect
+{
+    public float x;
+    public float y;
+    public float width;
+    public float height;
+
+    public Rect(float x, float y, float width, float height)
+    {
+        this.x = x;
+        this.y = y;
+        this.width = width;
+        this.height = height;
+    }
+}
+
+public struct Resolution
+{
+    public int width;
+    public int height;
+    public int refreshRate;
+
+    public override bool Equals(object other) => other is Resolution r && width == r.width && height == r.height && refreshRate == r.refreshRate;
+    public override int GetHashCode() => HashCode.Combine(width, height, refreshRate);
+}
+
+public enum KeyCode
+{
+    None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+    Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+    UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+    Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+}
+
+public enum RuntimePlatform
+{
+    OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
+    Android = 11, LinuxPlayer = 13, tvOS = 31
+}
+
+public enum TextureFormat
+{
+    ARGB32 = 5, RGB24 = 3, RGBA32 = 4
+}
+
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class SerializeField : Attribute
+{
+}
+
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class HideInInspector : Attribute
+{
+}
+
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public sealed class RequireComponent : Attribute
+{
+    public Type m_Type0;
+
+    public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
+}
+
+[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+public sealed class HeaderAttribute : Attribute
+{
+    public HeaderAttribute(string header)
+    {
+    }
+}
+
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class RangeAttribute : Attribute
+{
+    public RangeAttribute(float min, float max)
+    {
+    }
+}
+
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class TooltipAttribute : Attribute
+{
+    public TooltipAttribute(string tooltip)
+    {
+    }
+}
+
+public class YieldInstruction
+{
+}
+
+public sealed class WaitForSeconds : YieldInstruction
+{
+    internal readonly float _seconds;
+
+    public WaitForSeconds(float seconds) => _seconds = seconds;
+}
+
+public sealed class WaitForSecondsRealtime : YieldInstruction
+{
+    internal readonly float _seconds;
+
+    public WaitForSecondsRealtime(float time) => _seconds = time;
+}
+
+public sealed class WaitForEndOfFrame : YieldInstruction
+{
+}
+
+public sealed class Coroutine : YieldInstruction
+{
+    internal readonly Component _owner;
+    internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+    internal object _wait;
+    internal int _waitFrame;
+    internal float _until;
+    internal bool _done;
+
+    internal Coroutine(Component owner, IEnumerator routine)
+    {
+        _owner = owner;
+        _stack.Push(routine);
+    }
+}
+
+public class AsyncOperation : YieldInstruction
+{
+    public bool isDone { get; internal set; }
+
+    public float progress => isDone ? 1f : 0f;
+}
