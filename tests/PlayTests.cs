@@ -64,14 +64,14 @@ public class PlayTests : GameTest
         Assert.Contains("[Analytics] LevelStart {pack=0, level=2}", Log);
     }
 
-    // Job 12: Jump key and right mouse jump, taps and arrow swipes switch; totals kept after the level.
+    // Job 12: Jump key, left button and right mouse jump, tap and right button switch; totals kept after the level.
     [Fact]
     public void JumpAndSwitch_CountersAddedToUserDataWhenLevelEnds()
     {
         Play(1);
-        Run("button Jump", "button Jump", "frames 2");
+        Run("button Jump", "click LeftButton", "frames 2");
         Tap();
-        Run("frames 40", "mouse 0 0 1", "release 1", "frames 40", "key RightArrow", "frames 10");
+        Run("frames 40", "mouse 0 0 1", "release 1", "frames 40", "click RightButton", "frames 10");
         Assert.StartsWith("player: Idle, jumps 2, switches 2, air switches 1", Line("player"));
         Assert.Equal(0, Stored.JumpCount);
         Run("contact Actor1 Exit");

@@ -135,6 +135,7 @@ public class ServicesTests : GameTest
         GP_SnapshotMeta saved = GooglePlaySavedGamesManager.Instance.AvailableGameSaves.Single();
         Assert.Equal("Parralyzed", saved.Title);
         Assert.Equal(PlayerPrefs.GetString(Progress), saved.Description);
+        Assert.Equal(new Vector2(Screen.width, Screen.height), saved.ImageSize);
         Assert.Equal("Games Saved: Parralyzed", SA_StatusBar.text);
     }
 

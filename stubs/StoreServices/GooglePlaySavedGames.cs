@@ -10,6 +10,9 @@ public class GP_SnapshotMeta
 
     // Milliseconds since 1970 (UTC).
     public long LastModifiedTimestamp { get; internal set; }
+
+    // Stub-only: the size of the screenshot saved with it (the texture itself is the caller's).
+    public Vector2 ImageSize { get; internal set; }
 }
 
 public class GP_Snapshot
@@ -20,9 +23,6 @@ public class GP_Snapshot
     }
 
     public GP_SnapshotMeta meta { get; }
-
-    // Stub-only: the size of the screenshot saved with it (the texture itself is the caller's).
-    public Vector2 ImageSize;
 }
 
 public class GP_SnapshotConflict
@@ -93,10 +93,8 @@ public class GooglePlaySavedGamesManager
 
     public void CreateNewSnapshot(string name, string description, Texture2D image, string data, long playedTime)
     {
-        var snapshot = new GP_Snapshot(name, description, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds())
-        {
-            ImageSize = new Vector2(image.width, image.height)
-        };
+        var snapshot = new GP_Snapshot(name, description, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+        snapshot.meta.ImageSize = new Vector2(image.width, image.height);
         StoreServicesHost.Later(() =>
         {
             Put(snapshot);
