@@ -18,13 +18,12 @@ namespace DG.Tweening
     // Eases without a formula below (Expo, Back) run linear.
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InExpo, OutExpo, InOutExpo, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
+        Linear, OutQuad, InOutBounce
     }
 
     public enum ScrambleMode
     {
-        None, All, Uppercase, Lowercase, Numerals, Custom
+        None, Numerals
     }
 
     public class Tween
@@ -96,29 +95,12 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return (1f - (float)Math.Cos(t * Math.PI)) / 2f;
-                case Ease.InQuad: return In(t, 2);
-                case Ease.Unset:
-                case Ease.OutQuad: return Out(t, 2);
-                case Ease.InOutQuad: return InOut(t, 2);
-                case Ease.InCubic: return In(t, 3);
-                case Ease.OutCubic: return Out(t, 3);
-                case Ease.InOutCubic: return InOut(t, 3);
-                case Ease.InBounce: return 1f - OutBounce(1f - t);
-                case Ease.OutBounce: return OutBounce(t);
+                case Ease.OutQuad: return 1f - (1f - t) * (1f - t);
                 case Ease.InOutBounce:
                     return t < 0.5f ? (1f - OutBounce(1f - 2f * t)) / 2f : (1f + OutBounce(2f * t - 1f)) / 2f;
                 default: return t;
             }
         }
-
-        private static float In(float t, int power) => (float)Math.Pow(t, power);
-
-        private static float Out(float t, int power) => 1f - In(1f - t, power);
-
-        private static float InOut(float t, int power) => t < 0.5f ? In(2f * t, power) / 2f : 1f - In(2f - 2f * t, power) / 2f;
 
         private static float OutBounce(float t)
         {
@@ -231,7 +213,7 @@ namespace DG.Tweening
         {
             string from = target.text ?? string.Empty;
             string to = endValue ?? string.Empty;
-            string chars = ScrambleCharacters(scrambleMode, scrambleChars);
+            string chars = ScrambleMode.Numerals == scrambleMode ? "0123456789" : null;
             return DOTween.Start(target, duration, p => target.text = TextAt(from, to, p, chars));
         }
 
@@ -260,22 +242,6 @@ namespace DG.Tweening
             }
 
             return builder.ToString();
-        }
-
-        private static string ScrambleCharacters(ScrambleMode mode, string custom)
-        {
-            const string upper = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            const string lower = "abcdefghijklmnopqrstuvwxyz";
-            const string digits = "0123456789";
-            switch (mode)
-            {
-                case ScrambleMode.None: return null;
-                case ScrambleMode.Uppercase: return upper;
-                case ScrambleMode.Lowercase: return lower;
-                case ScrambleMode.Numerals: return digits;
-                case ScrambleMode.Custom when !string.IsNullOrEmpty(custom): return custom;
-                default: return upper + lower + digits;
-            }
         }
     }
 

@@ -21,7 +21,6 @@ public sealed class Camera : Behaviour
 
 public sealed class AudioSource : Behaviour
 {
-    public object clip { get; set; }
     public bool loop { get; set; }
     public float volume { get; set; } = 1f;
     public float pitch { get; set; } = 1f;

@@ -44,7 +44,7 @@ public static class Time
 
 public static class Input
 {
-    internal static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3], _mouseUp = new bool[3];
+    internal static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3];
     internal static readonly HashSet<string> _buttonsHeld = new HashSet<string>(), _buttonsDown = new HashSet<string>(), _buttonsTapped = new HashSet<string>();
     internal static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
     internal static float _wheel;
@@ -53,17 +53,13 @@ public static class Input
 
     public static bool GetMouseButtonDown(int button) => _mouseDown[button];
     public static bool GetMouseButton(int button) => _mouseHeld[button];
-    public static bool GetMouseButtonUp(int button) => _mouseUp[button];
     public static bool GetButtonDown(string buttonName) => _buttonsDown.Contains(buttonName);
-    public static bool GetButton(string buttonName) => _buttonsHeld.Contains(buttonName);
     public static bool GetKeyDown(KeyCode key) => key >= KeyCode.Mouse0 ? _mouseDown[key - KeyCode.Mouse0] : _keysDown.Contains(key);
-    public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 ? _mouseHeld[key - KeyCode.Mouse0] : _keysDown.Contains(key);
     public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? _wheel : 0f;
 
     internal static void EndFrame()
     {
         Array.Clear(_mouseDown);
-        Array.Clear(_mouseUp);
         _buttonsDown.Clear();
         _buttonsHeld.ExceptWith(_buttonsTapped);
         _buttonsTapped.Clear();
@@ -116,7 +112,6 @@ public static class Application
     public static string persistentDataPath { get; set; } =
         Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "runner-game");
 
-    public static bool isEditor => false;
 
     public static void Quit()
     {
@@ -136,7 +131,6 @@ public static class PlayerPrefs
     private sealed class Store
     {
         public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-        public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
         public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
     }
 
@@ -146,7 +140,6 @@ public static class PlayerPrefs
     private static Store Data => _store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
 
     public static int GetInt(string key, int defaultValue = 0) => Data.Ints.TryGetValue(key, out int v) ? v : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => Data.Floats.TryGetValue(key, out float v) ? v : defaultValue;
     public static string GetString(string key, string defaultValue = "") => Data.Strings.TryGetValue(key, out string v) ? v : defaultValue;
 
     public static void SetInt(string key, int value)
@@ -155,24 +148,15 @@ public static class PlayerPrefs
         Data.Ints[key] = value;
     }
 
-    public static void SetFloat(string key, float value)
-    {
-        DeleteKey(key);
-        Data.Floats[key] = value;
-    }
-
     public static void SetString(string key, string value)
     {
         DeleteKey(key);
         Data.Strings[key] = value;
     }
 
-    public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
-
     public static void DeleteKey(string key)
     {
         Data.Ints.Remove(key);
-        Data.Floats.Remove(key);
         Data.Strings.Remove(key);
     }
 
@@ -215,13 +199,9 @@ public static class Mathf
     public static float Clamp01(float value) => Clamp(value, 0f, 1f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static int RoundToInt(float f) => (int)Math.Round(f);
-    public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     public static float Sign(float f) => f >= 0f ? 1f : -1f;
     public static float MoveTowards(float current, float target, float maxDelta) =>
         Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
-    public static bool Approximately(float a, float b) =>
-        Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
 }
 
 public static class Random

@@ -12,11 +12,6 @@ public interface IPointerExitHandler
     void OnPointerExit(PointerEventData eventData);
 }
 
-public interface IPointerClickHandler
-{
-    void OnPointerClick(PointerEventData eventData);
-}
-
 public interface IScrollHandler
 {
     void OnScroll(PointerEventData eventData);
@@ -88,7 +83,6 @@ public static class ExecuteEvents
 
     public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter((PointerEventData)d);
     public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit((PointerEventData)d);
-    public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick((PointerEventData)d);
     public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll((PointerEventData)d);
     public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
     public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);

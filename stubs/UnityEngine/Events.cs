@@ -12,7 +12,6 @@ public abstract class UnityEventBase
 {
     internal List<Delegate> _calls = new List<Delegate>();
 
-    public void RemoveAllListeners() => _calls.Clear();
 
     internal UnityEventBase CloneFor(Dictionary<object, object> map)
     {

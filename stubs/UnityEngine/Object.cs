@@ -24,7 +24,6 @@ public class Object
         }
     }
 
-    public int GetInstanceID() => _instanceId;
 
     public static Object Instantiate(Object original) => UnityHost.Clone(original, null);
     public static Object Instantiate(Object original, Transform parent) => UnityHost.Clone(original, parent);
@@ -36,12 +35,6 @@ public class Object
     {
         if (obj)
             UnityHost.QueueDestroy(obj, Time.time + t);
-    }
-
-    public static void DestroyImmediate(Object obj)
-    {
-        if (obj)
-            UnityHost.DestroyNow(obj);
     }
 
     public static void DontDestroyOnLoad(Object target)
@@ -185,9 +178,6 @@ public sealed class GameObject : Object
 
     public static GameObject FindGameObjectWithTag(string tag) =>
         new List<GameObject>(UnityHost.Objects).Find(go => go.activeInHierarchy && go.tag == tag);
-
-    public static GameObject[] FindGameObjectsWithTag(string tag) =>
-        new List<GameObject>(UnityHost.Objects).FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray();
 }
 
 public class Component : Object
@@ -247,13 +237,6 @@ public class MonoBehaviour : Behaviour
 {
     public Coroutine StartCoroutine(IEnumerator routine) => UnityHost.StartCoroutine(this, routine);
 
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (null != routine)
-            routine._done = true;
-    }
-
-    public void StopAllCoroutines() => UnityHost.StopCoroutines(this);
     public void Invoke(string methodName, float time) => UnityHost.AddInvoke(this, methodName, time);
     public void CancelInvoke() => UnityHost.CancelInvoke(this, null);
     public void CancelInvoke(string methodName) => UnityHost.CancelInvoke(this, methodName);

@@ -31,9 +31,7 @@ public class Transform : Component, IEnumerable
     }
 
     public Transform root => null == (object)_parent ? this : _parent.root;
-    public int childCount => _children.Count;
 
-    public Transform GetChild(int index) => _children[index];
     public void SetParent(Transform p) => SetParent(p, true);
 
     public void SetParent(Transform p, bool worldPositionStays)
@@ -64,7 +62,6 @@ public class Transform : Component, IEnumerable
         return current;
     }
 
-    public int GetSiblingIndex() => null == (object)_parent ? 0 : _parent._children.IndexOf(this);
 
     public void SetSiblingIndex(int index)
     {
@@ -75,7 +72,6 @@ public class Transform : Component, IEnumerable
     }
 
     public void SetAsFirstSibling() => SetSiblingIndex(0);
-    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     public void Translate(Vector3 translation) => _localPosition += translation;
     public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 }

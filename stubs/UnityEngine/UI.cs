@@ -61,7 +61,6 @@ public class Text : Behaviour
 {
     public string text { get; set; } = "";
     public Color color { get; set; } = new Color(0.196f, 0.196f, 0.196f);
-    public int fontSize { get; set; } = 14;
 }
 
 public class Image : Behaviour
@@ -77,12 +76,7 @@ public sealed class Canvas : Behaviour
 public class ScrollRect : Behaviour, IScrollHandler
 {
     public RectTransform content;
-    public bool horizontal = true;
-    public bool vertical = true;
 
-    public float horizontalNormalizedPosition { get; set; }
-    public float verticalNormalizedPosition { get; set; }
-    public Vector2 velocity { get; set; }
 
     public virtual void OnScroll(PointerEventData data)
     {

@@ -125,7 +125,6 @@ public static class UnityHost
         Input._buttonsDown.Add(name);
     }
 
-    public static void ReleaseButton(string name) => Input._buttonsHeld.Remove(name);
 
     public static void TapButton(string name)
     {
@@ -146,7 +145,6 @@ public static class UnityHost
     public static void MouseUp(int button)
     {
         Input._mouseHeld[button] = false;
-        Input._mouseUp[button] = true;
     }
 
     public static void Wheel(float delta) => Input._wheel = delta;
