@@ -45,7 +45,7 @@ public static class Time
 public static class Input
 {
     internal static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3];
-    internal static readonly HashSet<string> _buttonsHeld = new HashSet<string>(), _buttonsDown = new HashSet<string>(), _buttonsTapped = new HashSet<string>();
+    internal static readonly HashSet<string> _buttonsDown = new HashSet<string>();
     internal static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
     internal static float _wheel;
 
@@ -54,15 +54,13 @@ public static class Input
     public static bool GetMouseButtonDown(int button) => _mouseDown[button];
     public static bool GetMouseButton(int button) => _mouseHeld[button];
     public static bool GetButtonDown(string buttonName) => _buttonsDown.Contains(buttonName);
-    public static bool GetKeyDown(KeyCode key) => key >= KeyCode.Mouse0 ? _mouseDown[key - KeyCode.Mouse0] : _keysDown.Contains(key);
+    public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key);
     public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? _wheel : 0f;
 
     internal static void EndFrame()
     {
         Array.Clear(_mouseDown);
         _buttonsDown.Clear();
-        _buttonsHeld.ExceptWith(_buttonsTapped);
-        _buttonsTapped.Clear();
         _keysDown.Clear();
         _wheel = 0f;
     }
@@ -71,7 +69,6 @@ public static class Input
     {
         EndFrame();
         Array.Clear(_mouseHeld);
-        _buttonsHeld.Clear();
         mousePosition = Vector3.zero;
     }
 }

@@ -119,18 +119,7 @@ public static class UnityHost
         return go;
     }
 
-    public static void PressButton(string name)
-    {
-        Input._buttonsHeld.Add(name);
-        Input._buttonsDown.Add(name);
-    }
-
-
-    public static void TapButton(string name)
-    {
-        PressButton(name);
-        Input._buttonsTapped.Add(name);
-    }
+    public static void TapButton(string name) => Input._buttonsDown.Add(name);
 
     public static void PressKey(KeyCode key) => Input._keysDown.Add(key);
 
