@@ -51,9 +51,6 @@ public class GPAchievement
     public string Id { get; }
     public GPAchievementState State { get; internal set; } = GPAchievementState.STATE_REVEALED;
     public int CurrentSteps { get; internal set; }
-
-    // 0 for an achievement that is not incremental.
-    public int TotalSteps { get; internal set; }
 }
 
 public class GooglePlayConnection
@@ -106,16 +103,11 @@ public class GooglePlayManager
 
     public void UnlockAchievementById(string id)
     {
-        GPAchievement achievement = Find(id);
-        if (0 < achievement.TotalSteps)
-        {
-            achievement.CurrentSteps = achievement.TotalSteps;
-        }
-
-        Report(achievement);
+        Report(Find(id));
     }
 
-    // Without a registered total the steps just add up and the achievement stays revealed.
+    // The totals live in the store's console, which is not here: the steps add up and the
+    // achievement stays revealed.
     public void IncrementAchievementById(string id, int steps)
     {
         GPAchievement achievement = Find(id);
@@ -124,13 +116,7 @@ public class GooglePlayManager
             achievement.CurrentSteps += steps;
         }
 
-        bool isComplete = 0 < achievement.TotalSteps && achievement.CurrentSteps >= achievement.TotalSteps;
-        if (isComplete)
-        {
-            achievement.CurrentSteps = achievement.TotalSteps;
-        }
-
-        Report(achievement, isComplete);
+        Report(achievement, false);
     }
 
     public void LoadLeaderBoards()
@@ -145,18 +131,6 @@ public class GooglePlayManager
         if (!_scores.TryGetValue(leaderboardId, out long best) || score > best)
         {
             _scores[leaderboardId] = score;
-        }
-    }
-
-    // Stub-only: registers an incremental achievement with its total steps.
-    public void SetAchievementTotalSteps(string id, int totalSteps)
-    {
-        GPAchievement achievement = Find(id);
-        achievement.TotalSteps = totalSteps;
-        if (0 < totalSteps && achievement.CurrentSteps >= totalSteps)
-        {
-            achievement.CurrentSteps = totalSteps;
-            Report(achievement);
         }
     }
 
