@@ -56,12 +56,22 @@ public class ServicesTests : GameTest
         Run("click ButtonRestart", "frames 120", "button Jump", "frames 30", "button Jump", "frames 60", "contact Actor1 Obstacle1", "frames 120");
     }
 
+    // The tutorial, then level 1 after a death (two attempts), then level 2 (one attempt); no revive offered.
+    private void PassTutorialThenLevelsOneAndTwo(System.Action afterTutorial)
+    {
+        Run("click Level0", "frames 120", "click ButtonOk", "frames 30", "contact Actor1 Exit", "frames 60", "click ButtonMenu", "frames 120");
+        afterTutorial();
+        Play(1);
+        Run("contact Actor1 Obstacle1", "frames 120", "click ButtonRestart", "frames 120", "button Jump", "frames 10", "contact Actor1 Exit", "frames 60");
+        PassNext();
+    }
+
     private static object Field(object target, string name)
     {
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 
-    // Job 23: achievements UI and reset, Game Center running totals and platinum, Google Play increments.
+    // Job 23: achievements UI and reset; passed levels unlock theirs, Game Center running totals and platinum, Google Play increments.
     [Fact]
     public void Achievements_AreShownCountedUnlockedAndReset_OnIosAndAndroid()
     {
@@ -70,49 +80,64 @@ public class ServicesTests : GameTest
         Start("--platform", "ios", "--test", "--no-revive");
         TestPopup("Achievements", "Close");
         Assert.Contains("[GameServices] achievements UI", Log);
-        float Gc(string name) => GameCenterManager.GetAchievement("com.miridex.parallyzed." + name)?.Progress ?? -1;
+        var ids = new AchievementsId();
+        float Gc(string id) => GameCenterManager.GetAchievement(id)?.Progress ?? -1;
+        PassTutorialThenLevelsOneAndTwo(() => Assert.Equal(-1, Gc(ids.CompleteLevel1)));
+        Assert.Equal(100, Gc(ids.CompleteLevel1));
+        Assert.Equal(100, Gc(ids.CompleteLevel2));
+        Assert.Equal(-1, Gc(ids.CompleteLevel3));
+        Run("click ButtonMenu", "frames 120");
         DieTwiceOnLevelTwo(() =>
         {
-            Assert.Equal(-1, Gc("platinum"));
-            foreach (string name in Enumerable.Range(1, 24).Select(i => "level" + i).Concat(new[] { "airswitch50", "switch1000", "die100", "jump300" }))
+            Assert.Equal(-1, Gc(ids.Platinum));
+            // The level achievements beyond the example's six levels, and the counters' last ones.
+            foreach (string id in ids.CompleteLevelList.Skip(2).Concat(new[] { ids.Airswitch50, ids.Switch1000, ids.Die100, ids.Jump300 }))
             {
-                GameCenterManager.SubmitAchievement(100, "com.miridex.parallyzed." + name, false);
+                GameCenterManager.SubmitAchievement(100, id, false);
             }
         });
-        Assert.Equal(100, Gc("platinum"));
-        Assert.Equal(100, Gc("die1"));
-        Assert.Equal(3, Gc("jump100"));
-        Assert.Equal(1, Gc("jump200"));
-        Assert.Equal(0, Gc("switch250"));
+        Assert.Equal(100, Gc(ids.Platinum));
+        Assert.Equal(100, Gc(ids.Die1));
+        Assert.Equal(3, Gc(ids.Jump100));
+        Assert.Equal(1, Gc(ids.Jump200));
+        Assert.Equal(0, Gc(ids.Switch250));
 
         Start("--platform", "android", "--test", "--no-revive");
-        DieTwiceOnLevelTwo(() => { });
+        ids = new AchievementsId();
         GPAchievement Gp(string id) => GooglePlayManager.Instance.GetAchievement(id);
-        Assert.Equal(GPAchievementState.STATE_UNLOCKED, Gp("CgkI2s_TqewUEAIQAQ").State);
-        Assert.Equal(2, Gp("CgkI2s_TqewUEAIQCQ").CurrentSteps);
-        Assert.Equal(3, Gp("CgkI2s_TqewUEAIQBQ").CurrentSteps);
-        Assert.Equal(2, Gp("CgkI2s_TqewUEAIQAg").CurrentSteps);
-        Assert.Equal(1, Gp("CgkI2s_TqewUEAIQCA").CurrentSteps);
+        PassTutorialThenLevelsOneAndTwo(() => Assert.Null(Gp(ids.CompleteLevel1)));
+        Assert.Equal(GPAchievementState.STATE_UNLOCKED, Gp(ids.CompleteLevel2).State);
+        Run("click ButtonMenu", "frames 120");
+        DieTwiceOnLevelTwo(() => { });
+        Assert.Equal(GPAchievementState.STATE_UNLOCKED, Gp(ids.Die1).State);
+        Assert.Equal(3, Gp(ids.Die100).CurrentSteps);
+        Assert.Equal(3, Gp(ids.Jump100).CurrentSteps);
+        Assert.Equal(2, Gp(ids.Switch250).CurrentSteps);
+        Assert.Equal(1, Gp(ids.Airswitch50).CurrentSteps);
 
         Run("click ButtonMenu", "frames 120");
         TestPopup("ResetAchievements");
-        Assert.Equal(GPAchievementState.STATE_REVEALED, Gp("CgkI2s_TqewUEAIQAQ").State);
-        Assert.Equal(0, Gp("CgkI2s_TqewUEAIQCQ").CurrentSteps);
+        Assert.Equal(GPAchievementState.STATE_REVEALED, Gp(ids.Die1).State);
+        Assert.Equal(0, Gp(ids.Die100).CurrentSteps);
     }
 
-    // Job 24: leaderboards UI; a level score goes to Game Center divided by 100, to Google Play as is.
+    // Job 24: leaderboards UI; a passed level's attempt count goes to Game Center divided by 100, to Google Play as is.
     [Fact]
     public void Leaderboards_AreShown_AndLevelScoreIsReportedPerService()
     {
-        Start("--platform", "ios", "--test");
+        Start("--platform", "ios", "--test", "--no-revive");
         TestPopup("Leaderboards");
         Assert.Contains("[GameServices] leaderboards UI", Log);
-        Find<LeaderboardController>().SubmitCompleteLevelScore(5, 1234);
-        Assert.Equal(12.34, GameCenterManager.GetScore("com.miridex.parallyzed.leaderboard.level4"), 3);
+        var ids = new LeaderboardId();
+        PassTutorialThenLevelsOneAndTwo(() => Assert.DoesNotContain("[GameCenter] score", Log));
+        Assert.Equal(0.02, GameCenterManager.GetScore(ids.CompleteLevel1), 3);
+        Assert.Equal(0.01, GameCenterManager.GetScore(ids.CompleteLevel2), 3);
 
-        Start("--platform", "android");
-        Find<LeaderboardController>().SubmitCompleteLevelScore(5, 1234);
-        Assert.Equal(1234, GooglePlayManager.Instance.GetScore("CgkI2s_TqewUEAIQHA"));
+        Start("--platform", "android", "--no-revive");
+        ids = new LeaderboardId();
+        PassTutorialThenLevelsOneAndTwo(() => Assert.DoesNotContain("[GooglePlay] score", Log));
+        Assert.Equal(4, GooglePlayManager.Instance.GetScore(ids.CompleteLevel1));
+        Assert.Equal(2, GooglePlayManager.Instance.GetScore(ids.CompleteLevel2));
     }
 
     // Job 25: snapshots merged into the menu, the conflict kept as the newer copy, a passed level saved alone.

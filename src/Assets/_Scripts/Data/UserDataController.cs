@@ -141,6 +141,7 @@ namespace Assets._Scripts.Data
 
         /// <summary>
         /// Keeps the best result. At 100 the level is passed, the next one unlocks where it may,
+        /// a pack 0 level reports its achievement and its attempt count as score,
         /// and the progress is sent on with SaveInServer.
         /// </summary>
         public void SetLevelPassedDistancePercent(int packId, int levelId, int percent, float distance)
@@ -156,6 +157,12 @@ namespace Assets._Scripts.Data
             if (IsCanUnlockLevel(packId, levelId + 1))
             {
                 pack.SetLevelUnlocked(levelId + 1);
+            }
+
+            if (0 == packId)
+            {
+                _controllers.Achievements.UnlockCompleteLevelAchievement(levelId + 1, levelId + 1);
+                _controllers.Leaderboard.SubmitCompleteLevelScore(levelId + 1, GetLevelAttemptCount(packId, levelId));
             }
 
             SaveInServer();
