@@ -98,6 +98,7 @@ public class PlayTests : GameTest
     // Job 14: free revive first; later the video, close or time-over choice.
     [Theory]
     [InlineData("free", true)]
+    [InlineData("free after countdown", true)]
     [InlineData("finished", true)]
     [InlineData("skipped", false)]
     [InlineData("failed", false)]
@@ -109,13 +110,9 @@ public class PlayTests : GameTest
         Tap();
         Hit();
         Assert.Contains(": active", Show("ButtonReviveFree"));
-        if ("free" != choice)
+        if (!choice.StartsWith("free"))
         {
-            Run("click ButtonReviveFree", "frames 200");
-            Hit("Obstacle2");
-            Run("click ButtonRestart", "frames 60");
-            Tap();
-            Hit();
+            FailAgainAfterFreeRevive();
             Assert.Equal("popups: PopupRevive(Clone)", Line("popups"));
             Assert.Contains(": inactive", Show("ButtonReviveFree"));
             Assert.Contains(": active", Show("ButtonWatchVideo"));
@@ -124,6 +121,7 @@ public class PlayTests : GameTest
         var choices = new Dictionary<string, string[]>
         {
             { "free", new[] { "click ButtonReviveFree" } },
+            { "free after countdown", new[] { "frames 300", "click ButtonReviveFree" } },
             { "close", new[] { "frames 125", "click ButtonClose" } },
             { "timeover", new[] { "frames 250" } }
         };
@@ -137,6 +135,29 @@ public class PlayTests : GameTest
             Hit();
             Assert.Equal(Failed, Line("popups"));
         }
+    }
+
+    // Job 14: with coins and no video ready, the coins button takes the video button's place.
+    [Fact]
+    public void RevivePopup_WithCoinsAndNoVideo_ShowsCoinsButtonInVideoPlace()
+    {
+        Play(2, "--coins");
+        Run("ad none");
+        Tap();
+        Hit();
+        FailAgainAfterFreeRevive();
+        Assert.StartsWith("ButtonCoins: active at (-5 ", Show("ButtonCoins"));
+        Assert.Contains(": inactive", Show("ButtonWatchVideo"));
+    }
+
+    // The free revive taken, a second death ends the attempt; the restarted level fails again.
+    private void FailAgainAfterFreeRevive()
+    {
+        Run("click ButtonReviveFree", "frames 200");
+        Hit("Obstacle2");
+        Run("click ButtonRestart", "frames 60");
+        Tap();
+        Hit();
     }
 
     // Job 15: Actor1 on the hedgehog shows the jump hint, once; OK leads to the failed popup.
@@ -206,6 +227,20 @@ public class PlayTests : GameTest
         Assert.Equal(0f, X("Pack0Level1(Clone)"));
         Run("button Back", "click ButtonMenu", "frames 60");
         Assert.StartsWith("scene: IntroScene", Line("scene"));
+    }
+
+    // Job 18: Back before the first tap pauses and resumes a level that stays still until the tap.
+    [Fact]
+    public void Pause_BeforeFirstTap_LevelStaysStillUntilTheTapStartsIt()
+    {
+        Play(1);
+        Run("button Back", "frames 30", "button Back", "frames 60");
+        Assert.Equal(0f, X("Pack0Level1(Clone)"));
+        Assert.DoesNotContain("LevelStart", Log);
+        Tap();
+        Run("frames 58");
+        Assert.Equal(-5f, X("Pack0Level1(Clone)"), 0.01f);
+        Assert.Equal(1, Data.GetLevelAttemptCount(0, 1));
     }
 
     // Job 19: tutorial popup, a tutorial screen at 0.3 time that a tap ends, tutorial end popup.

@@ -859,7 +859,7 @@ namespace Assets._Scripts
 
 		public void UnPauseGame()
 		{
-			_isGamePlaying = true;
+			_isGamePlaying = _isGameStart;
 			_isPausePopupShown = false;
 			_playerController.UnPause();
 			// Removing before adding keeps exactly one swipe subscription.

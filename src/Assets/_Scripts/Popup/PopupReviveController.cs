@@ -84,7 +84,7 @@ namespace Assets._Scripts.Popup
                 _buttonWatchVideo.gameObject.SetActive(false);
                 _buttonCoins.transform.localPosition =
                     new Vector2(-5, _buttonCoins.transform.localPosition.y);
-                _buttonCoins.gameObject.SetActive(false);
+                _buttonCoins.gameObject.SetActive(true);
             }
             
             // An unused free revive hides every paid option and the close button. Update never
@@ -216,6 +216,8 @@ namespace Assets._Scripts.Popup
         {
             RemoveListeners();
             
+            _isProgressCanFill = false;
+
             // Set before the action runs so the offer is taken only once, and later popups hide
             // the free button.
             _userData.IsFreeReviveShown = true;
