@@ -80,7 +80,6 @@ public class Host
         UnityHost.Reset();
         StoreServicesHost.Reset();
         SteamworksWrapper.ClearServer();
-        LocalizationManager.CurrentLanguage = "English";
         _cloud.ForEach(c => Console.WriteLine(Cloud.Put(c)));
         Scenes.Options = Options;
         UnityHost.SceneBuilder = Scenes.Build;

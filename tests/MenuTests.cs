@@ -102,7 +102,7 @@ public class MenuTests : GameTest
         Assert.True(UnityHost.QuitRequested);
     }
 
-    // Job 6: desktop settings apply and store screen, language and audio; Credits and Video open their scenes.
+    // Job 6: desktop settings apply and store screen, language and audio, kept at the next start; Credits and Video open their scenes.
     [Fact]
     public void DesktopSettingsApplyStoreAndOpenCreditsAndVideo()
     {
@@ -118,6 +118,7 @@ public class MenuTests : GameTest
         Assert.Equal("CreditsScene", Scene);
 
         Start();
+        Assert.Equal((1600, 900, false, "Nivel 1"), (Screen.width, Screen.height, Screen.fullScreen, TextOf("Level0")));
         Run("click SettingsButton", "frames 2");
         Assert.Equal(("1600x900", "Spanish"), (TextOf("ResolutionValue"), TextOf("LanguageValue")));
         Assert.False(Go("ToggleMusic").GetComponent<Toggle>().isOn);

@@ -15,10 +15,9 @@ namespace DG.Tweening
         Yoyo
     }
 
-    // Eases without a formula below (Expo, Back) run linear.
     public enum Ease
     {
-        Linear, OutQuad, InOutBounce
+        OutQuad, InOutBounce
     }
 
     public enum ScrambleMode

@@ -12,13 +12,21 @@ namespace I2.Loc
     {
         private static List<string> _languages;
         private static Dictionary<string, List<string>> _terms;
+        private const string LanguageKey = "I2 Language";
         private static string _currentLanguage;
 
+        // The language set last is kept in PlayerPrefs and taken again at the next start.
         public static string CurrentLanguage
         {
             get
             {
                 EnsureLoaded();
+                if (null == _currentLanguage)
+                {
+                    string saved = PlayerPrefs.GetString(LanguageKey);
+                    _currentLanguage = _languages.Contains(saved) ? saved : _languages.Contains("English") ? "English" : _languages[0];
+                }
+
                 return _currentLanguage;
             }
             set
@@ -30,6 +38,8 @@ namespace I2.Loc
                 }
 
                 _currentLanguage = _languages.Find(l => l.Equals(value, StringComparison.OrdinalIgnoreCase));
+                PlayerPrefs.SetString(LanguageKey, _currentLanguage);
+                PlayerPrefs.Save();
                 foreach (Localize localize in UnityEngine.Object.FindObjectsOfType<Localize>())
                 {
                     localize.OnLocalize(true);
@@ -59,7 +69,7 @@ namespace I2.Loc
         internal static string GetTranslation(string term)
         {
             EnsureLoaded();
-            int column = _languages.IndexOf(_currentLanguage) + 1;
+            int column = _languages.IndexOf(CurrentLanguage) + 1;
             if (null == term || !_terms.TryGetValue(term, out List<string> row) || column >= row.Count)
             {
                 return string.Empty;
@@ -101,9 +111,9 @@ namespace I2.Loc
                     }
                 }
             }
-
-            _currentLanguage = _languages.Contains("English") ? "English" : _languages[0];
         }
+
+        internal static void Reset() => _currentLanguage = null;
 
         // One row a line; a field may be double-quoted to hold commas ("" is a quote).
         private static List<List<string>> ParseCsv(string text)

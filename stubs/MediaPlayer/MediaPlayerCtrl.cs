@@ -5,10 +5,7 @@ public class MediaPlayerCtrl : MonoBehaviour
 {
     public enum MEDIAPLAYER_ERROR
     {
-        MEDIA_ERROR_NONE,
-        MEDIA_ERROR_UNKNOWN,
         MEDIA_ERROR_IO,
-        MEDIA_ERROR_UNSUPPORTED,
         MEDIA_ERROR_NOT_FOUND
     }
 

@@ -6,15 +6,13 @@ using UnityEngine;
 public enum GP_GamesStatusCodes
 {
     STATUS_OK,
-    STATUS_INTERNAL_ERROR,
     STATUS_ACHIEVEMENT_UNLOCKED
 }
 
 public enum GPAchievementState
 {
     STATE_UNLOCKED,
-    STATE_REVEALED,
-    STATE_HIDDEN
+    STATE_REVEALED
 }
 
 public class GooglePlayResult

@@ -16,8 +16,6 @@ public class ISN_Result
 
 public class GK_AchievementTemplate
 {
-    public string Id { get; internal set; }
-
     // Percent, 0 to 100.
     public float Progress { get; internal set; }
 }
@@ -47,7 +45,7 @@ public static class GameCenterManager
     {
         if (!Achievements.TryGetValue(id, out GK_AchievementTemplate achievement))
         {
-            achievement = new GK_AchievementTemplate { Id = id };
+            achievement = new GK_AchievementTemplate();
             Achievements[id] = achievement;
         }
 

@@ -41,10 +41,6 @@ public sealed class BoxCollider2D : Collider2D
 {
 }
 
-public sealed class Rigidbody2D : Component
-{
-}
-
 public class Texture : Object
 {
     public int width { get; protected set; }

@@ -14,7 +14,6 @@ public static class Time
     public static float deltaTime { get; internal set; }
     public static float unscaledDeltaTime { get; internal set; }
     public static float time { get; internal set; }
-    public static float unscaledTime { get; internal set; }
     public static float realtimeSinceStartup { get; internal set; }
     public static int frameCount { get; internal set; }
 
@@ -30,13 +29,12 @@ public static class Time
         unscaledDeltaTime = dt;
         deltaTime = dt * _timeScale;
         time += deltaTime;
-        unscaledTime += dt;
         realtimeSinceStartup += dt;
     }
 
     internal static void Reset()
     {
-        deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
+        deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0f;
         frameCount = 0;
         _timeScale = 1f;
     }
@@ -73,11 +71,28 @@ public static class Input
     }
 }
 
+// The player opens with the resolution and full-screen mode set last, kept in its prefs.
 public static class Screen
 {
-    public static int width { get; private set; } = 1920;
-    public static int height { get; private set; } = 1080;
-    public static bool fullScreen { get; set; } = true;
+    private const string WidthKey = "Screenmanager Resolution Width";
+    private const string HeightKey = "Screenmanager Resolution Height";
+    private const string FullScreenKey = "Screenmanager Fullscreen mode";
+    private static bool _fullScreen;
+
+    public static int width { get; private set; }
+    public static int height { get; private set; }
+
+    public static bool fullScreen
+    {
+        get => _fullScreen;
+        set
+        {
+            _fullScreen = value;
+            PlayerPrefs.SetInt(FullScreenKey, value ? 1 : 0);
+            PlayerPrefs.Save();
+        }
+    }
+
     public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
     public static Resolution[] resolutions
@@ -97,7 +112,16 @@ public static class Screen
     {
         Screen.width = width;
         Screen.height = height;
+        PlayerPrefs.SetInt(WidthKey, width);
+        PlayerPrefs.SetInt(HeightKey, height);
         fullScreen = fullscreen;
+    }
+
+    internal static void Reset()
+    {
+        width = PlayerPrefs.GetInt(WidthKey, 1920);
+        height = PlayerPrefs.GetInt(HeightKey, 1080);
+        _fullScreen = 1 == PlayerPrefs.GetInt(FullScreenKey, 1);
     }
 }
 
@@ -178,27 +202,16 @@ public static class Debug
 public static class Mathf
 {
     public const float PI = (float)Math.PI;
-    public static readonly float Epsilon = float.Epsilon;
 
     public static float Abs(float f) => Math.Abs(f);
     public static int Abs(int value) => Math.Abs(value);
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Atan(float f) => (float)Math.Atan(f);
-    public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static float Min(float a, float b) => Math.Min(a, b);
-    public static int Min(int a, int b) => Math.Min(a, b);
-    public static float Max(float a, float b) => Math.Max(a, b);
-    public static int Max(int a, int b) => Math.Max(a, b);
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static int RoundToInt(float f) => (int)Math.Round(f);
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
-    public static float MoveTowards(float current, float target, float maxDelta) =>
-        Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
 }
 
 public static class Random

@@ -40,7 +40,6 @@ public class PointerEventData : BaseEventData
     {
     }
 
-    public Vector2 position { get; set; }
     public Vector2 scrollDelta { get; set; }
 }
 

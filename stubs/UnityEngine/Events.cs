@@ -6,12 +6,9 @@ namespace UnityEngine.Events;
 
 public delegate void UnityAction();
 
-public delegate void UnityAction<T0>(T0 arg0);
-
 public abstract class UnityEventBase
 {
     internal List<Delegate> _calls = new List<Delegate>();
-
 
     internal UnityEventBase CloneFor(Dictionary<object, object> map)
     {
@@ -28,24 +25,9 @@ public class UnityEvent : UnityEventBase
 {
     public void AddListener(UnityAction call) => _calls.Add(call);
 
-    public void RemoveListener(UnityAction call) => _calls.Remove(call);
-
     public void Invoke()
     {
         foreach (Delegate call in _calls.ToArray())
             ((UnityAction)call)();
-    }
-}
-
-public class UnityEvent<T0> : UnityEventBase
-{
-    public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-
-    public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
-
-    public void Invoke(T0 arg0)
-    {
-        foreach (Delegate call in _calls.ToArray())
-            ((UnityAction<T0>)call)(arg0);
     }
 }

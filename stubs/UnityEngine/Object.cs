@@ -82,22 +82,12 @@ public sealed class GameObject : Object
     internal bool _kept;
     internal bool _isPrefab;
 
-    public GameObject() : this("New Game Object")
-    {
-    }
-
     public GameObject(string name)
     {
         this.name = name;
         _transform._gameObject = this;
         _components.Add(_transform);
         UnityHost.Register(this);
-    }
-
-    public GameObject(string name, params Type[] components) : this(name)
-    {
-        foreach (Type t in components)
-            AddComponent(t);
     }
 
     public string tag { get; set; } = "Untagged";
@@ -160,17 +150,6 @@ public sealed class GameObject : Object
         return default;
     }
 
-    public void SendMessage(string methodName, object value = null)
-    {
-        bool received = false;
-        if (activeInHierarchy)
-            foreach (Component c in _components.ToArray())
-                if (c is MonoBehaviour)
-                    received |= UnityHost.CallByName(c, methodName, value);
-        if (!received)
-            Debug.LogError("SendMessage " + methodName + " has no receiver!");
-    }
-
     public static GameObject Find(string name) =>
         new List<GameObject>(UnityHost.Objects).Find(go => go.activeInHierarchy && go.name == name);
 
@@ -205,7 +184,6 @@ public class Component : Object
     public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-    public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
 }
 
 public class Behaviour : Component
@@ -238,7 +216,5 @@ public class MonoBehaviour : Behaviour
     public Coroutine StartCoroutine(IEnumerator routine) => UnityHost.StartCoroutine(this, routine);
 
     public void Invoke(string methodName, float time) => UnityHost.AddInvoke(this, methodName, time);
-    public void CancelInvoke() => UnityHost.CancelInvoke(this, null);
-    public void CancelInvoke(string methodName) => UnityHost.CancelInvoke(this, methodName);
-    public bool IsInvoking(string methodName) => UnityHost.IsInvoking(this, methodName);
+    public void CancelInvoke() => UnityHost.CancelInvoke(this);
 }

@@ -8,7 +8,7 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform
+        Ok
     }
 
     public static class Analytics
@@ -49,10 +49,16 @@ namespace UnityEngine.Advertisements
             return Ready;
         }
 
+        // Nothing is shown while no ad is ready; a show with a callback then gets Failed.
         public static void Show(string placementId, ShowOptions options)
         {
-            ShowResult result = NextResult;
-            Debug.Log("[Advertisement] Show " + placementId + " -> " + result);
+            ShowResult result = ShowResult.Failed;
+            if (Ready)
+            {
+                result = NextResult;
+                Debug.Log("[Advertisement] Show " + placementId + " -> " + result);
+            }
+
             if (null != options && null != options.resultCallback)
                 UnityHost.NextFrame(() => options.resultCallback(result));
         }

@@ -10,7 +10,7 @@ public class Transform : Component, IEnumerable
     internal readonly List<Transform> _children = new List<Transform>();
     internal Vector3 _localPosition;
 
-    public Vector3 localScale { get; set; } = Vector3.one;
+    public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
 
     public Vector3 localPosition
     {

@@ -18,24 +18,11 @@ public struct Vector2
     }
 
     public static Vector2 zero => new Vector2(0f, 0f);
-    public static Vector2 one => new Vector2(1f, 1f);
-    public static Vector2 up => new Vector2(0f, 1f);
-    public static Vector2 down => new Vector2(0f, -1f);
-    public static Vector2 left => new Vector2(-1f, 0f);
-    public static Vector2 right => new Vector2(1f, 0f);
 
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
-    public Vector2 normalized => magnitude > 1E-05f ? this / magnitude : zero;
 
     public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-
-    public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-    {
-        Vector2 d = target - current;
-        float m = d.magnitude;
-        return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-    }
 
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -67,24 +54,10 @@ public struct Vector3
     }
 
     public static Vector3 zero => new Vector3(0f, 0f, 0f);
-    public static Vector3 one => new Vector3(1f, 1f, 1f);
-    public static Vector3 up => new Vector3(0f, 1f, 0f);
-    public static Vector3 down => new Vector3(0f, -1f, 0f);
     public static Vector3 left => new Vector3(-1f, 0f, 0f);
     public static Vector3 right => new Vector3(1f, 0f, 0f);
 
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-    public Vector3 normalized => magnitude > 1E-05f ? this / magnitude : zero;
-
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-    {
-        Vector3 d = target - current;
-        float m = d.magnitude;
-        return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-    }
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -160,13 +133,13 @@ public enum KeyCode
 
 public enum RuntimePlatform
 {
-    OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
+    OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8,
     Android = 11, LinuxPlayer = 13, tvOS = 31
 }
 
 public enum TextureFormat
 {
-    ARGB32 = 5, RGB24 = 3, RGBA32 = 4
+    RGB24 = 3
 }
 
 [AttributeUsage(AttributeTargets.Field)]
@@ -174,59 +147,8 @@ public sealed class SerializeField : Attribute
 {
 }
 
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class HideInInspector : Attribute
-{
-}
-
-[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-public sealed class RequireComponent : Attribute
-{
-    public Type m_Type0;
-
-    public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-}
-
-[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-public sealed class HeaderAttribute : Attribute
-{
-    public HeaderAttribute(string header)
-    {
-    }
-}
-
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class RangeAttribute : Attribute
-{
-    public RangeAttribute(float min, float max)
-    {
-    }
-}
-
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class TooltipAttribute : Attribute
-{
-    public TooltipAttribute(string tooltip)
-    {
-    }
-}
-
 public class YieldInstruction
 {
-}
-
-public sealed class WaitForSeconds : YieldInstruction
-{
-    internal readonly float _seconds;
-
-    public WaitForSeconds(float seconds) => _seconds = seconds;
-}
-
-public sealed class WaitForSecondsRealtime : YieldInstruction
-{
-    internal readonly float _seconds;
-
-    public WaitForSecondsRealtime(float time) => _seconds = time;
 }
 
 public sealed class WaitForEndOfFrame : YieldInstruction
@@ -239,7 +161,6 @@ public sealed class Coroutine : YieldInstruction
     internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
     internal object _wait;
     internal int _waitFrame;
-    internal float _until;
     internal bool _done;
 
     internal Coroutine(Component owner, IEnumerator routine)
@@ -252,6 +173,4 @@ public sealed class Coroutine : YieldInstruction
 public class AsyncOperation : YieldInstruction
 {
     public bool isDone { get; internal set; }
-
-    public float progress => isDone ? 1f : 0f;
 }

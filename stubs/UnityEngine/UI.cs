@@ -42,18 +42,10 @@ public class Toggle : Selectable
 {
     [SerializeField] private bool _isOn;
 
-    public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
-
     public bool isOn
     {
         get => _isOn;
-        set
-        {
-            if (_isOn == value)
-                return;
-            _isOn = value;
-            onValueChanged.Invoke(value);
-        }
+        set => _isOn = value;
     }
 }
 

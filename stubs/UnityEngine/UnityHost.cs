@@ -48,8 +48,9 @@ public static class UnityHost
         ActiveSceneName = "";
         Time.Reset();
         Input.Reset();
-        Screen.SetResolution(1920, 1080, true);
         PlayerPrefs.Reset();
+        Screen.Reset();
+        I2.Loc.LocalizationManager.Reset();
         EventSystem.current = null;
         Advertisement.NextResult = ShowResult.Finished;
         Advertisement.Ready = true;
@@ -353,10 +354,6 @@ public static class UnityHost
                 return other._done;
             case AsyncOperation op:
                 return op.isDone;
-            case WaitForSeconds _:
-                return Time.frameCount > co._waitFrame && Time.time >= co._until;
-            case WaitForSecondsRealtime _:
-                return Time.frameCount > co._waitFrame && Time.unscaledTime >= co._until;
             default:
                 return Time.frameCount > co._waitFrame;
         }
@@ -386,18 +383,13 @@ public static class UnityHost
             }
             co._wait = top.Current;
             co._waitFrame = Time.frameCount;
-            co._until = co._wait is WaitForSeconds s ? Time.time + s._seconds
-                : co._wait is WaitForSecondsRealtime r ? Time.unscaledTime + r._seconds : 0f;
             return;
         }
     }
 
     internal static void AddInvoke(MonoBehaviour owner, string name, float delay) => _invokes.Add(new Pending(owner, name, Time.time + delay));
 
-    internal static void CancelInvoke(MonoBehaviour owner, string name) =>
-        _invokes.RemoveAll(p => ReferenceEquals(p.Target, owner) && (null == name || p.Name == name));
-
-    internal static bool IsInvoking(MonoBehaviour owner, string name) => _invokes.Exists(p => ReferenceEquals(p.Target, owner) && p.Name == name);
+    internal static void CancelInvoke(MonoBehaviour owner) => _invokes.RemoveAll(p => ReferenceEquals(p.Target, owner));
 
     internal static void NextFrame(Action action) => _nextFrame.Add(new Pending(action, null, Time.frameCount));
 
