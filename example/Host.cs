@@ -335,7 +335,7 @@ public static class Cloud
         {
             case "android":
                 long time = option == "old" ? 0 : DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                GooglePlaySavedGamesManager.Instance.AddRemoteSnapshot(option == "other" ? "OtherDevice" : "Parralyzed", progress, time);
+                GooglePlaySavedGamesManager.Instance.AddRemoteSnapshot(option == "other" ? "OtherDevice" : "RemoteSave", progress, time);
                 break;
             case "ios":
                 iCloudManager.Instance.SimulateExternalChange("PackProgressionString", progress);

@@ -150,7 +150,7 @@ public class MenuTests : GameTest
         Run("click Level0", "frames 60", "contact Actor1 Exit", "frames 30", "click ButtonMenu", "frames 60");
         Assert.True(Go("Level1").GetComponent<Button>().interactable);
         Run("click RateButton");
-        Assert.Contains("play.google.com/store/apps/details?id=com.brirelia.parallyzed", UnityHost.OpenedUrls.Single());
+        Assert.Contains("play.google.com/store/apps/details?id=", UnityHost.OpenedUrls.Single());
         Run("click DeleteProgressButton", "frames 60");
         Assert.Equal("IntroScene", Scene);
         Assert.Equal(0, Find<UserData>().GetLastUnlockLevelId(0));

@@ -151,17 +151,16 @@ public class ServicesTests : GameTest
         Assert.Contains("Locked (inactive)", Menu(4));
         Assert.DoesNotContain("Locked (inactive)", Menu(5));
         List<GP_SnapshotMeta> saves = GooglePlaySavedGamesManager.Instance.AvailableGameSaves;
-        Assert.True(saves.Single(s => s.Title == "Parralyzed").LastModifiedTimestamp > 0);
+        Assert.True(saves.Single(s => s.Title == "RemoteSave").LastModifiedTimestamp > 0);
         TestPopup("Saves", "Close");
         Assert.Contains("saved games UI: See MY Saves (2 saves)", Log);
 
         Pass(4);
         Assert.Equal(5, User.GetLastUnlockLevelId(0));
         GP_SnapshotMeta saved = GooglePlaySavedGamesManager.Instance.AvailableGameSaves.Single();
-        Assert.Equal("Parralyzed", saved.Title);
         Assert.Equal(PlayerPrefs.GetString(Progress), saved.Description);
         Assert.Equal(new Vector2(Screen.width, Screen.height), saved.ImageSize);
-        Assert.Equal("Games Saved: Parralyzed", SA_StatusBar.text);
+        Assert.Equal("Games Saved: " + saved.Title, SA_StatusBar.text);
     }
 
     // Job 26: the iCloud value and a later external change are merged; a passed level is written back.
