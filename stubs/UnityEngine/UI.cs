@@ -40,13 +40,7 @@ public class Button : Selectable
 
 public class Toggle : Selectable
 {
-    [SerializeField] private bool _isOn;
-
-    public bool isOn
-    {
-        get => _isOn;
-        set => _isOn = value;
-    }
+    public bool isOn { get; set; }
 }
 
 public class Text : Behaviour

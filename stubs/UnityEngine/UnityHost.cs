@@ -92,7 +92,7 @@ public static class UnityHost
                 Step(co);
 
         foreach (Pending invoke in Take(_invokes, p => p.Due <= Time.time))
-            if ((Component)invoke.Target && !CallByName((Component)invoke.Target, invoke.Name, null))
+            if ((Component)invoke.Target && !CallByName((Component)invoke.Target, invoke.Name))
                 Debug.LogError("Trying to Invoke method: " + invoke.Target.GetType().Name + "." + invoke.Name + " couldn't be called.");
 
         foreach (Coroutine co in _coroutines.ToArray())
@@ -305,11 +305,11 @@ public static class UnityHost
         return result;
     }
 
-    internal static bool CallByName(Component c, string name, object value)
+    internal static bool CallByName(Component c, string name)
     {
         MethodInfo m = FindMethod(c.GetType(), name, null);
         if (null != m)
-            Guard(() => m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value }));
+            Guard(() => m.Invoke(c, new object[m.GetParameters().Length]));
         return null != m;
     }
 
