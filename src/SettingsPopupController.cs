@@ -73,7 +73,10 @@ public class SettingsPopupController : MonoBehaviour
 
         LanguageSetting.CurrentIndex = _userData.SelectedLanguage;
 
-        ResolutionSetting.CurrentIndex = _userData.SelectedResolution;
+        // With none stored (-1, no entry equals the current resolution) or an index past a shorter
+        // list, the last entry is shown, as Apply clamps to it.
+        int resolution = _userData.SelectedResolution;
+        ResolutionSetting.CurrentIndex = 0 > resolution || resolution >= ResolutionsList.Length ? ResolutionsList.Length - 1 : resolution;
     }
 
     private void OnEnable()
@@ -129,7 +132,7 @@ public class SettingsPopupController : MonoBehaviour
         _userData.SelectedLanguage = LanguageSetting.CurrentIndex;
         _userData.SelectedResolution = ResolutionSetting.CurrentIndex;
 
-        if (ResolutionSetting.CurrentIndex > ResolutionsList.Length)
+        if (ResolutionSetting.CurrentIndex >= ResolutionsList.Length)
         {
             _userData.SelectedResolution = ResolutionSetting.CurrentIndex = ResolutionsList.Length - 1;
         }

@@ -126,6 +126,18 @@ public class MenuTests : GameTest
         Assert.Equal("StandaloneTrailerScene", Scene);
     }
 
+    // Job 6: a resolution stored from a longer list (the screen first at 1366x768) shows the last entry, not an error.
+    [Fact]
+    public void DesktopSettingsShowTheLastResolutionForAnIndexPastTheList()
+    {
+        Start();
+        Screen.SetResolution(1366, 768, true);
+        Run("click SettingsButton", "click ResolutionRight", "click ResolutionRight", "click ButtonApply", "click ButtonClose");
+        Assert.Equal(1920, Screen.width);
+        Run("click SettingsButton", "frames 2");
+        Assert.Equal("1920x1080", TextOf("ResolutionValue"));
+    }
+
     // Job 7: Android settings switch music and sound with their visuals; watch story opens TrailerScene.
     [Fact]
     public void MobileSettingsSwitchAudioVisualsAndOpenStory()
@@ -282,7 +294,7 @@ public class MenuTests : GameTest
         Assert.Equal(before + "next /* */ ", TextOf("DebugText"));
     }
 
-    // IsPackUnlocked: pack 1 opens once level 4 of pack 0 is unlocked.
+    // IsPackUnlocked: pack 1 opens once level 4 of pack 0 is unlocked; its button shows pack 1 and plays its levels.
     [Fact]
     public void PackOneOpensAtLevelFour()
     {
@@ -290,6 +302,9 @@ public class MenuTests : GameTest
         Start();
         Run("click Pack1Button");
         Assert.Equal("none", Popups);
+        Assert.True(ChildActive("Level1", "Locked"));
+        Run("click Level0", "frames 60");
+        Assert.Equal(("GameScene", 1), (Scene, Find<UserData>().LastPlayedPackId));
     }
 
     // LoadPack on each pack button keeps a single level-selected subscription.

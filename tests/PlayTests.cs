@@ -243,7 +243,7 @@ public class PlayTests : GameTest
         Assert.Equal(1, Data.GetLevelAttemptCount(0, 1));
     }
 
-    // Job 19: tutorial popup, a tutorial screen at 0.3 time that a tap ends, tutorial end popup.
+    // Job 19: tutorial popup, a tutorial screen at 0.3 time that a tap ends (a pause at the stop line keeps it halted), tutorial end popup.
     [Fact]
     public void Tutorial_PopupThenSlowedScreenThenEndPopup()
     {
@@ -252,6 +252,10 @@ public class PlayTests : GameTest
         Run("click ButtonOk", "contact Actor1 TutorialSwitch", "frames 60");
         Assert.Contains("timeScale: 0.3", Line("scene"));
         Assert.Contains(": active", Show("TutorialSwitchScreen(Clone)"));
+        Run("contact Actor1 TutorialStopLine", "frames 10");
+        float halted = X("Pack0Level0(Clone)");
+        Run("button Back", "frames 10", "button Back", "frames 30");
+        Assert.Equal(halted, X("Pack0Level0(Clone)"));
         Tap();
         Assert.Contains("timeScale: 1", Line("scene"));
         Assert.Contains(": inactive", Show("TutorialSwitchScreen(Clone)"));

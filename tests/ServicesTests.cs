@@ -99,8 +99,8 @@ public class ServicesTests : GameTest
         Assert.Equal(100, Gc(ids.Platinum));
         Assert.Equal(100, Gc(ids.Die1));
         Assert.Equal(3, Gc(ids.Jump100));
-        Assert.Equal(1, Gc(ids.Jump200));
-        Assert.Equal(0, Gc(ids.Switch250));
+        Assert.Equal(1.5f, Gc(ids.Jump200));
+        Assert.Equal(0.8f, Gc(ids.Switch250));
 
         Start("--platform", "android", "--test", "--no-revive");
         ids = new AchievementsId();
@@ -179,9 +179,9 @@ public class ServicesTests : GameTest
         Assert.Equal(PlayerPrefs.GetString(Progress), iCloudManager.Instance.GetStoredString(Progress));
     }
 
-    // Job 27: a higher Steam stat unlocks pack 0; a save raises the stat, a pack-1 save never lowers it.
+    // Job 27: a higher Steam stat unlocks the last played pack's levels; a save raises the stat, a pack-1 save never lowers it.
     [Fact]
-    public void SteamStat_UnlocksPackZeroLevels_AndIsRaisedButNeverLowered()
+    public void SteamStat_UnlocksLastPlayedPackLevels_AndIsRaisedButNeverLowered()
     {
         Host.Run("cloud steam 4");
         Start();
@@ -195,6 +195,10 @@ public class ServicesTests : GameTest
         Pass(0);
         Assert.Equal(1, User.GetLastUnlockLevelId(1));
         Assert.Equal(5, SteamworksWrapper.GetServerStat("LastLevelKey"));
+
+        // At the next start the stat, 4 again, reaches pack 1, the last played pack.
+        Start();
+        Assert.Equal(4, User.GetLastUnlockLevelId(1));
     }
 
     // Job 28: tvOS settings live in memory only, 100 coins, delete clears progress only.

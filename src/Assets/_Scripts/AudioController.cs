@@ -70,9 +70,11 @@ namespace Assets._Scripts
             if (!IsMusicOn())
                 return;
             _backgroundIntroMusic.Stop();
-            // Only pack 1's source is tested here, and ids other than 0 and 1 start no music.
-            if (!_backgroundInGameMusicPack1.isPlaying)
+            // The last played pack's own track goes on if it plays; otherwise every track stops and
+            // the pack's one starts. Ids other than 0 and 1 start no music.
+            if (!(1 == _userData.LastPlayedPackId ? _backgroundInGameMusicPack2 : _backgroundInGameMusicPack1).isPlaying)
             {
+                StopMusicAndSound();
                 switch (_userData.LastPlayedPackId)
                 {
                     case 0:

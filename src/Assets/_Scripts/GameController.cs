@@ -859,7 +859,8 @@ namespace Assets._Scripts
 
 		public void UnPauseGame()
 		{
-			_isGamePlaying = _isGameStart;
+			// A level not started yet, or halted under a tutorial screen, stays still.
+			_isGamePlaying = _isGameStart && !_isTutorialScreenShown;
 			_isPausePopupShown = false;
 			_playerController.UnPause();
 			// Removing before adding keeps exactly one swipe subscription.

@@ -184,8 +184,12 @@ namespace Assets._Scripts
 
         public void LoadPack(int packId)
         {
+            // The pack shown becomes the last played one, which the menu's scrolls and the game
+            // read.
+            _userData.LastPlayedPackId = packId;
             CurrentPack.SetActive(true);
             CurrentPack.GetComponent<PackController>().enabled = true;
+            CurrentPack.GetComponent<PackController>().InitPack(packId);
 
             CurrentPack.GetComponent<PackController>().SetUiButtons(UIButtons);
             // LoadPack runs again for each pack button, so the handler is taken off before it is

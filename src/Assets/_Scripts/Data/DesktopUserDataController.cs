@@ -39,11 +39,11 @@ namespace Assets._Scripts.Data
             // and sends no update.
             if (lastLevelId > currentLevelId)
             {
-                // Unlocks pack 0 levels 0 through lastLevelId inclusive; a remote value of 5
-                // unlocks six levels.
+                // Unlocks the last played pack's levels 0 through lastLevelId inclusive; a remote
+                // value of 5 unlocks six levels.
                 for (int i = 0; i <= lastLevelId; i++)
                 {
-                    SetLevelUnlocked(0, i);
+                    SetLevelUnlocked(LastPlayedPackId, i);
                 }
 
                 if (null != UserDataUpdatedAction)

@@ -32,7 +32,6 @@ namespace Assets._Scripts.Data
 
         private void ICloudGameSaveConflictLoadedListener()
         {
-            _controllers.ICloudSave.GameSaveConflictLoadedAction -= ICloudGameSaveConflictLoadedListener;
             MergeDeserializePackProgressionByList(_controllers.ICloudSave.ConflictedPackProgressionStringList);
         }
 

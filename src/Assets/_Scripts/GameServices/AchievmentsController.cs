@@ -168,9 +168,9 @@ namespace Assets._Scripts.GameServices
         {
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                // Integer math runs before the float conversion. For example, count 30 of 100
-                // gives 30, and count 1 of 250 gives 0 (100 / 250 truncates).
-                float progress = count * 100 / unlockedCount;
+                // The percent keeps its fraction: count 30 of 100 gives 30, and count 1 of 250
+                // gives 0.4.
+                float progress = count * 100f / unlockedCount;
                 GameCenterManager.SubmitAchievement(progress, achievementId, true);
             }
             else if (Application.platform == RuntimePlatform.Android)

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 namespace Assets._Scripts.Pack
 {
     /// <summary>
-    /// One pack of level pages: the pack id is the last played pack, page 0 of the scroll content
-    /// is the menu layer and the level buttons follow, two a page.
+    /// One pack of level pages: the pack id is the one IntroController.LoadPack gives InitPack, page 0
+    /// of the scroll content is the menu layer and the level buttons follow, two a page.
     /// </summary>
     public class PackController : MonoBehaviour
     {
@@ -24,12 +24,11 @@ namespace Assets._Scripts.Pack
         {
             _userData = FindObjectOfType<UserData>();
             _popupController = FindObjectOfType<PopupController>();
-            _packId = _userData.LastPlayedPackId;
-            InitPack();
         }
 
-        private void InitPack()
+        public void InitPack(int packId)
         {
+            _packId = packId;
             _userData.InitPack(_packId, _levelButtons.Length, 0);
             InitButtons();
             InitButtonsText();

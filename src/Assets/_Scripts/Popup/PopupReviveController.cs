@@ -162,6 +162,8 @@ namespace Assets._Scripts.Popup
             
             RemoveListeners();
 
+            _isProgressCanFill = false;
+
             if (TimeOverAction != null)
             {
                 TimeOverAction();
